@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public class Reset : MonoBehaviour {
+    private void Start()
+    {
+        Time.timeScale = 1f;
+    }
+}
