@@ -150,7 +150,8 @@ public static class Host
 
     static void MainMenu()
     {
-        var music = Make("Music");
+        Make("Reset").AddComponent<Reset>();
+        var music = Make("BackgroundMusic");
         music.AddComponent<AudioSource>().Play();
         music.AddComponent<DontDestroy>();
         var managers = Make("Managers");
