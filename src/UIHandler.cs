@@ -325,7 +325,7 @@ public class UIHandler : MonoBehaviour {
     }
 
     /// <summary>
-    /// Works like Pause, but it leaves the no-ads panel as it was.
+    /// Works like Pause, when the app goes to the background.
     /// </summary>
     void OnApplicationPause()
     {
@@ -335,6 +335,7 @@ public class UIHandler : MonoBehaviour {
         resume.interactable = true;
         pauseMenu.gameObject.SetActive(true);
         addWatch.gameObject.SetActive(false);
+        noadsretrieve.gameObject.SetActive(false);
         title.sprite = Resources.Load<Sprite>("PopupTitle_Pause");
         Destroyer();
     }

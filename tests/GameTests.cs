@@ -344,6 +344,19 @@ public class GameTests
     }
 
     [Fact]
+    public void GoingToTheBackgroundAfterANoAdsReviveOffersNoRevive()
+    {
+        Buy();
+        Play();
+        GameOver();
+        Do("click Revive");
+        Do("wait 4.1");
+        Do("background");
+        Assert.True(Shown("PauseMenu"));
+        Assert.False(Shown("NoAdsRevive"));
+    }
+
+    [Fact]
     public void TheRadarLightsIncomingSidesForBuyersOnly()
     {
         Play();
