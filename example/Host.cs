@@ -20,14 +20,13 @@ public static class Host
     {
         PlayerPrefs.UseFile(Path.Combine(AppContext.BaseDirectory, "prefs.txt"));
         Start();
-        Frame();
         Console.WriteLine(Show());
         for (string line; (line = Console.ReadLine()) != null && line.Trim() != "quit";)
             if (Do(line) is string answer) Console.WriteLine(answer);
         PlayerPrefs.Save();
     }
 
-    /// Registers the scenes and the prefabs, and loads the main menu.
+    /// Registers the scenes and the prefabs, and loads and starts the main menu.
     public static void Start()
     {
         SceneManager.Add("MainMenu", MainMenu);
@@ -37,6 +36,7 @@ public static class Host
         Resources.Add("Astronaut", Prefab("Astronaut", "Astros"));
         Resources.Add("Alien", Prefab("Alien", "Enims"));
         SceneManager.LoadScene("MainMenu");
+        Frame();
         Frame();
     }
 
@@ -141,11 +141,10 @@ public static class Host
         return button;
     }
 
-    static Toggle MusicToggle(UIManager manager, Transform parent)
+    static void MusicToggle(UIManager manager, Transform parent)
     {
         manager.bgMusic = Add<Toggle>("Music", parent);
         manager.bgMusic.onValueChanged.AddListener(_ => manager.SoundToggle(manager.bgMusic));
-        return manager.bgMusic;
     }
 
     static void MainMenu()

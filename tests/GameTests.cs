@@ -18,7 +18,6 @@ public class GameTests
         UnityPurchasing.prices.Clear();
         Advertisement.resultForTests = ShowResult.Finished;
         Host.Start();
-        Host.Frame();
     }
 
     static void Do(string line) => Assert.Null(Host.Do(line));
