@@ -112,12 +112,14 @@ public static class Host
     static void Contacts()
     {
         if (touch == null) return;
+        bool radarOn = touch.GetComponent<BoxCollider2D>().enabled;
+        double turn = ship.transform.localEulerAngles.z * Math.PI / 180;
         foreach (var g in Engine.objects.Where(g => g.tag is "Astros" or "Enims" && g.activeInHierarchy && g.GetComponent<Collider2D>().enabled).ToList())
         {
             var collider = g.GetComponent<Collider2D>();
-            if (touch.GetComponent<BoxCollider2D>().enabled && radarSeen.Add(g)) Engine.Send(touch, "OnTriggerEnter2D", collider);
+            if (radarOn && radarSeen.Add(g)) Engine.Send(touch, "OnTriggerEnter2D", collider);
             var p = g.transform.position - ship.transform.position;
-            double distance = Math.Sqrt(p.x * p.x + p.y * p.y), turn = ship.transform.localEulerAngles.z * Math.PI / 180;
+            double distance = Math.Sqrt(p.x * p.x + p.y * p.y);
             if (!ship.activeInHierarchy || distance > 1) continue;
             if (-Math.Sin(turn) * p.x + Math.Cos(turn) * p.y >= Math.Cos(Math.PI / 6) * distance) Engine.Send(ship, "OnTriggerEnter2D", collider);
             else Engine.Send(edge, "OnCollisionEnter2D", new Collision2D(g));
