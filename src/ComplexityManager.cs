@@ -77,7 +77,7 @@ public class ComplexityManager : MonoBehaviour
         }
         else
         {
-            if (PlayerPrefs.GetInt("AstroTotal_Easy") > 1500 && PlayerPrefs.GetInt("AlienTotal_Easy") > 1500)
+            if (PlayerPrefs.GetInt("AstroTotal_Easy") >= 1500 && PlayerPrefs.GetInt("AlienTotal_Easy") >= 1500)
             {
                 Medium.interactable = true;
                 lbPyropus.interactable = true;
@@ -96,7 +96,7 @@ public class ComplexityManager : MonoBehaviour
                 bottomImg.sprite = Resources.Load<Sprite>("Complexity/MainMenu_BottomSurface_Long");
             }
 
-            if (PlayerPrefs.GetInt("AstroTotal_Medium") > 1000 && PlayerPrefs.GetInt("AlienTotal_Medium") > 1000)
+            if (PlayerPrefs.GetInt("AstroTotal_Medium") >= 1000 && PlayerPrefs.GetInt("AlienTotal_Medium") >= 1000)
             {
                 Hard.interactable = true;
                 lbGliese.interactable = true;

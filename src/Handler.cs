@@ -68,7 +68,7 @@ public class Handler : MonoBehaviour
         }
         score_Current.text = "Current Score";
         score_High.text = "HS: " + PlayerPrefs.GetInt(highScore).ToString();
-        Text[] scoresPausemenu = pausemenu.GetComponentsInChildren<Text>();
+        Text[] scoresPausemenu = pausemenu.GetComponentsInChildren<Text>(true);
         foreach (Text s in scoresPausemenu)
         {
             if (s.name == "Txt_HG_Score")
@@ -106,7 +106,7 @@ public class Handler : MonoBehaviour
         {
             PlayerPrefs.SetInt(highScore, scoreValue);
             score_High.text = "HS: " + scoreValue.ToString();
-            Text[] scoresPausemenu = pausemenu.GetComponentsInChildren<Text>();
+            Text[] scoresPausemenu = pausemenu.GetComponentsInChildren<Text>(true);
             foreach (Text s in scoresPausemenu)
             {
                 if (s.name == "Txt_HG_Score")

@@ -25,7 +25,7 @@ public class IAPManager : MonoBehaviour, IStoreListener {
             InitializePurchasing();
         }
 
-        price = buyBtn.GetComponentInChildren<Text>();
+        price = buyBtn.GetComponentInChildren<Text>(true);
     }
 
     public void InitializePurchasing()

@@ -69,8 +69,8 @@ public class UIHandler : MonoBehaviour {
         edge = SpaceShip.GetComponentInChildren<EdgeDestroy>();
         addWatch.gameObject.SetActive(false);
 
-        toWatch = addWatch.gameObject.GetComponentInChildren<Button>();
-        noadsRetry = noadsretrieve.gameObject.GetComponentInChildren<Button>();
+        toWatch = addWatch.gameObject.GetComponentInChildren<Button>(true);
+        noadsRetry = noadsretrieve.gameObject.GetComponentInChildren<Button>(true);
 
         addTitle.sprite = Resources.Load<Sprite>("GameEnd_TitleRetrieve");
         retryTitle.sprite = Resources.Load<Sprite>("GameEnd_NoAdsTitle");

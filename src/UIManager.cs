@@ -34,7 +34,7 @@ public class UIManager : MonoBehaviour
             // The shop is taken as the Canvas's 13th child by position, so reordering the Canvas
             // children breaks this lookup.
             Transform shop = reference.gameObject.GetComponent<Transform>().GetChild(12);
-            Button noAdsButton = shop.GetComponentInChildren<Button>();
+            Button noAdsButton = shop.GetComponentInChildren<Button>(true);
 
             if (PlayerPrefs.GetInt("isPurchasedAdv") == 321)
             {

@@ -119,9 +119,9 @@ public class GameTests
     }
 
     [Theory]
-    [InlineData(1500, 1501, 0, 0, false, false, false, "save 0 Astronauts and Kill 0 Aliens in 'Planet - Saturien'", "")]
-    [InlineData(1501, 1501, 1000, 1001, false, true, false, "save 0 Astronauts and Kill 0 Aliens in 'Planet - Pyropus'", "_2")]
-    [InlineData(1501, 1501, 1001, 1001, false, true, true, "Congratulation", "_3")]
+    [InlineData(1499, 1500, 0, 0, false, false, false, "save 1 Astronauts and Kill 0 Aliens in 'Planet - Saturien'", "")]
+    [InlineData(1500, 1500, 999, 1000, false, true, false, "save 1 Astronauts and Kill 0 Aliens in 'Planet - Pyropus'", "_2")]
+    [InlineData(1500, 1500, 1000, 1000, false, true, true, "Congratulation", "_3")]
     [InlineData(0, 0, 0, 0, true, true, true, "Congratulation", "_3")]
     public void PlanetsUnlockByTotalsOrThePurchase(int astroEasy, int alienEasy, int astroMedium, int alienMedium, bool bought, bool pyropus, bool gliese, string message, string art)
     {
@@ -255,6 +255,7 @@ public class GameTests
         PlayerPrefs.SetInt("HighScore_Easy", 1);
         Play();
         Assert.Equal("HS: 1", Txt("HighScore"));
+        Assert.Equal("1", Txt("Txt_HG_Score"));
         Spawn("Astronaut", 0, 8);
         Spawn("Astronaut", 0, 8);
         Do("wait 2");
@@ -337,9 +338,16 @@ public class GameTests
         GameOver();
         Assert.True(Shown("NoAdsRevive"));
         Assert.False(Shown("AdRevive"));
-        Do("click Revive");
-        Assert.Equal(1, Get<Image>("Health").fillAmount);
-        Assert.Equal(1, Get<Image>("Trust").fillAmount);
+        for (int revive = 0; revive < 2; revive++)
+        {
+            Do("click Revive");
+            Assert.Equal(1, Get<Image>("Health").fillAmount);
+            Assert.Equal(1, Get<Image>("Trust").fillAmount);
+            Do("wait 4.1");
+            GameOver();
+        }
+        Assert.False(Get<Button>("Revive").interactable);
+        Assert.Equal("GameEnd_MaxLevel", Art("RetryTitle"));
     }
 
     [Fact]
