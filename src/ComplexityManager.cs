@@ -22,7 +22,7 @@ public class ComplexityManager : MonoBehaviour
     public Button lbPyropus;
     Text hsPyr;
     public Button lbGliese;
-    Text hsNep;
+    Text hsGli;
 
     [Header("Info Mechanism")]
     public Button info;
@@ -39,7 +39,7 @@ public class ComplexityManager : MonoBehaviour
     {
         hsSat = lbSaturian.GetComponentInChildren<Text>();
         hsPyr = lbPyropus.GetComponentInChildren<Text>();
-        hsNep = lbGliese.GetComponentInChildren<Text>();
+        hsGli = lbGliese.GetComponentInChildren<Text>();
 
         medPyro = Medium.GetComponentsInChildren<Image>()[1];
         harGli = Hard.GetComponentsInChildren<Image>()[1];
@@ -47,19 +47,19 @@ public class ComplexityManager : MonoBehaviour
 
     private void Update()
     {
-        int a = PlayerPrefs.GetInt("AstroTotal_Easy");
-        int b = PlayerPrefs.GetInt("AlienTotal_Easy");
-        int d = PlayerPrefs.GetInt("AstroTotal_Medium");
-        int e = PlayerPrefs.GetInt("AlienTotal_Medium");
-        int l1 = 1500 - a;
-        int m1 = 1000 - d;
-        int p1 = 1500 - b;
-        int r1 = 1000 - e;
-        if (l1 < 0) { l1 = 0; }
-        if (p1 < 0) { p1 = 0; }
-        if (m1 < 0) { m1 = 0; }
-        if (r1 < 0) { r1 = 0; }
-        string[] messages = { "You have to save " + l1 + " Astronauts and Kill " + p1 + " Aliens in 'Planet - Saturien' to Unlock 'Planet - Pyropus'.", "You have to save " + m1 + " Astronauts and Kill " + r1 + " Aliens in 'Planet - Pyropus' to Unlock 'Planet - Gliese'.", "Congratulation! You have successfully unlocked all Planets, More planets will be available soon..." };
+        int astroEasy = PlayerPrefs.GetInt("AstroTotal_Easy");
+        int alienEasy = PlayerPrefs.GetInt("AlienTotal_Easy");
+        int astroMedium = PlayerPrefs.GetInt("AstroTotal_Medium");
+        int alienMedium = PlayerPrefs.GetInt("AlienTotal_Medium");
+        int astrosToPyropus = 1500 - astroEasy;
+        int astrosToGliese = 1000 - astroMedium;
+        int aliensToPyropus = 1500 - alienEasy;
+        int aliensToGliese = 1000 - alienMedium;
+        if (astrosToPyropus < 0) { astrosToPyropus = 0; }
+        if (aliensToPyropus < 0) { aliensToPyropus = 0; }
+        if (astrosToGliese < 0) { astrosToGliese = 0; }
+        if (aliensToGliese < 0) { aliensToGliese = 0; }
+        string[] messages = { "You have to save " + astrosToPyropus + " Astronauts and Kill " + aliensToPyropus + " Aliens in 'Planet - Saturien' to Unlock 'Planet - Pyropus'.", "You have to save " + astrosToGliese + " Astronauts and Kill " + aliensToGliese + " Aliens in 'Planet - Pyropus' to Unlock 'Planet - Gliese'.", "Congratulation! You have successfully unlocked all Planets, More planets will be available soon..." };
 
         if (PlayerPrefs.GetInt("isPurchasedAdv") == 321)
         {
@@ -143,16 +143,16 @@ public class ComplexityManager : MonoBehaviour
         {
             if (Hard.interactable)
             {
-                hsNep.text = "SCORE";
+                hsGli.text = "SCORE";
             }
             else
             {
-                hsNep.text = "LOCKED";
+                hsGli.text = "LOCKED";
             }
         }
         else
         {
-            hsNep.text = PlayerPrefs.GetInt("HighScore_Hard").ToString();
+            hsGli.text = PlayerPrefs.GetInt("HighScore_Hard").ToString();
         }
 
     }
