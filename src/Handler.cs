@@ -19,7 +19,7 @@ public class Handler : MonoBehaviour
     public Text score_Current;
     public Text score_High;
 
-    EdgeDestroy boarder;
+    EdgeDestroy edge;
     SSController shipCon;
 
     public Image ssHealthMeter;
@@ -51,7 +51,7 @@ public class Handler : MonoBehaviour
         }
         
         shipCon = SpaceShip.GetComponent<SSController>();
-        boarder = SpaceShip.GetComponentInChildren<EdgeDestroy>();
+        edge = SpaceShip.GetComponentInChildren<EdgeDestroy>();
         rotation = Vector3.zero;
         DateTime t = DateTime.Now;
         if (t.Hour >= 0 && t.Hour <= 11)
@@ -95,7 +95,7 @@ public class Handler : MonoBehaviour
             mouseRef = Input.mousePosition;
         }
 
-        int scoreValue = boarder.alienCount + shipCon.astroCount;
+        int scoreValue = edge.alienCount + shipCon.astroCount;
 
         if (scoreValue >= 1)
         {
