@@ -78,8 +78,8 @@ public class SSController : MonoBehaviour {
             gameObject.GetComponent<AudioSource>().Play();
 
             // The lifetime total is saved on every catch, so it survives a restart or a revive.
-            int newStatus = PlayerPrefs.GetInt(astrototalscore) + 1;
-            PlayerPrefs.SetInt(astrototalscore, newStatus);
+            int astrocounttotal = PlayerPrefs.GetInt(astrototalscore) + 1;
+            PlayerPrefs.SetInt(astrototalscore, astrocounttotal);
             hnd.astroText_Total.text = PlayerPrefs.GetInt(astrototalscore).ToString();
 
             gameObject.GetComponentInChildren<Animator>().SetBool("isAstro", true);
