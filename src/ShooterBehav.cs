@@ -17,12 +17,12 @@ public class ShooterBehav : MonoBehaviour
     public float speed;
     public float spawnTime;
     /// <summary>
-    /// val1, val2 and val3 are the velocity components, set once in Start from speed: 0, 1.5 times
-    /// and 2 times speed. With speed 2 that gives 0, 3 and 4.
+    /// zeroSpeed, sideSpeed and fullSpeed are the velocity components, set once in Start from
+    /// speed: 0, 1.5 times and 2 times speed. With speed 2 that gives 0, 3 and 4.
     /// </summary>
-    private float val1;
-    private float val2;
-    private float val3;
+    private float zeroSpeed;
+    private float sideSpeed;
+    private float fullSpeed;
 
     public GameObject countDown;
 
@@ -36,11 +36,11 @@ public class ShooterBehav : MonoBehaviour
         // countdown plus the 2 second InvokeRepeating delay after Start.
         StartCoroutine(waitTime(3));
 
-        val1 = 0;
+        zeroSpeed = 0;
         // Diagonal spawns move 1.5 units sideways for every 2 units vertically. That matches the 6
         // by 8 offsets of the corner points, so corner objects head for the origin.
-        val2 = 1.5f * speed;
-        val3 = 2 * speed;
+        sideSpeed = 1.5f * speed;
+        fullSpeed = 2 * speed;
     }
 
     /// <summary>
@@ -57,7 +57,7 @@ public class ShooterBehav : MonoBehaviour
             if (i.transform.position == new Vector3(0, +8, 0))
             {
                 i.name = "Astronaut From North";
-                i.GetComponent<Rigidbody2D>().velocity = new Vector2(val1, -val3);
+                i.GetComponent<Rigidbody2D>().velocity = new Vector2(zeroSpeed, -fullSpeed);
                 // The rotation makes the sprite face its direction of travel. Each diagonal uses
                 // its own angle (-217, 37, -37, -143) to line up with the 1.5:2 slope.
                 i.transform.localEulerAngles = new Vector3(0, 0, 180);
@@ -71,7 +71,7 @@ public class ShooterBehav : MonoBehaviour
             if (i.transform.position == new Vector3(+6, +8, 0))
             {
                 i.name = "Astronaut From NorthEast";
-                i.GetComponent<Rigidbody2D>().velocity = new Vector2(-val2, -val3);
+                i.GetComponent<Rigidbody2D>().velocity = new Vector2(-sideSpeed, -fullSpeed);
                 i.transform.localEulerAngles = new Vector3(0, 0, -217);
 
                 i.transform.GetChild(0).GetComponent<SpriteRenderer>().enabled = false;
@@ -81,7 +81,7 @@ public class ShooterBehav : MonoBehaviour
             if (i.transform.position == new Vector3(+6, 0, 0))
             {
                 i.name = "Astronaut From East";
-                i.GetComponent<Rigidbody2D>().velocity = new Vector2(-val3, val1);
+                i.GetComponent<Rigidbody2D>().velocity = new Vector2(-fullSpeed, zeroSpeed);
                 i.transform.localEulerAngles = new Vector3(0, 0, 90);
 
                 i.transform.GetChild(0).GetComponent<SpriteRenderer>().enabled = false;
@@ -91,7 +91,7 @@ public class ShooterBehav : MonoBehaviour
             if (i.transform.position == new Vector3(+6, -8, 0))
             {
                 i.name = "Astronaut From SouthEast";
-                i.GetComponent<Rigidbody2D>().velocity = new Vector2(-val2, val3);
+                i.GetComponent<Rigidbody2D>().velocity = new Vector2(-sideSpeed, fullSpeed);
                 i.transform.localEulerAngles = new Vector3(0, 0, 37);
 
                 i.transform.GetChild(0).GetComponent<SpriteRenderer>().enabled = false;
@@ -101,7 +101,7 @@ public class ShooterBehav : MonoBehaviour
             if (i.transform.position == new Vector3(0, -8, 0))
             {
                 i.name = "Astronaut From South";
-                i.GetComponent<Rigidbody2D>().velocity = new Vector2(val1, val3);
+                i.GetComponent<Rigidbody2D>().velocity = new Vector2(zeroSpeed, fullSpeed);
                 i.transform.localEulerAngles = new Vector3(0, 0, 0);
 
                 i.transform.GetChild(0).GetComponent<SpriteRenderer>().enabled = false;
@@ -111,7 +111,7 @@ public class ShooterBehav : MonoBehaviour
             if (i.transform.position == new Vector3(-6, -8, 0))
             {
                 i.name = "Astronaut From SouthWest";
-                i.GetComponent<Rigidbody2D>().velocity = new Vector2(val2, val3);
+                i.GetComponent<Rigidbody2D>().velocity = new Vector2(sideSpeed, fullSpeed);
                 i.transform.localEulerAngles = new Vector3(0, 0, -37);
 
                 i.transform.GetChild(0).GetComponent<SpriteRenderer>().enabled = false;
@@ -121,7 +121,7 @@ public class ShooterBehav : MonoBehaviour
             if (i.transform.position == new Vector3(-6, 0, 0))
             {
                 i.name = "Astronaut From West";
-                i.GetComponent<Rigidbody2D>().velocity = new Vector2(val3, val1);
+                i.GetComponent<Rigidbody2D>().velocity = new Vector2(fullSpeed, zeroSpeed);
                 i.transform.localEulerAngles = new Vector3(0, 0, -90);
 
                 i.transform.GetChild(0).GetComponent<SpriteRenderer>().enabled = false;
@@ -131,7 +131,7 @@ public class ShooterBehav : MonoBehaviour
             if (i.transform.position == new Vector3(-6, +8, 0))
             {
                 i.name = "Astronaut From NorthWest";
-                i.GetComponent<Rigidbody2D>().velocity = new Vector2(val2, -val3);
+                i.GetComponent<Rigidbody2D>().velocity = new Vector2(sideSpeed, -fullSpeed);
                 i.transform.localEulerAngles = new Vector3(0, 0, -143);
 
                 i.transform.GetChild(0).GetComponent<SpriteRenderer>().enabled = false;
@@ -148,7 +148,7 @@ public class ShooterBehav : MonoBehaviour
             if (ie.transform.position == new Vector3(0, 8, 0))
             {
                 ie.name = "Alien From North";
-                ie.GetComponent<Rigidbody2D>().velocity = new Vector2(val1, -val3);
+                ie.GetComponent<Rigidbody2D>().velocity = new Vector2(zeroSpeed, -fullSpeed);
                 ie.transform.localEulerAngles = new Vector3(0, 0, 180);
                 ie.gameObject.GetComponentInChildren<Animator>().enabled = false;
                 ie.gameObject.GetComponent<Collider2D>().enabled = true;
@@ -157,7 +157,7 @@ public class ShooterBehav : MonoBehaviour
             if (ie.transform.position == new Vector3(+6, +8, 0))
             {
                 ie.name = "Alien From NorthEast";
-                ie.GetComponent<Rigidbody2D>().velocity = new Vector2(-val2, -val3);
+                ie.GetComponent<Rigidbody2D>().velocity = new Vector2(-sideSpeed, -fullSpeed);
                 ie.transform.localEulerAngles = new Vector3(0, 0, -217);
                 ie.gameObject.GetComponentInChildren<Animator>().enabled = false;
                 ie.gameObject.GetComponent<Collider2D>().enabled = true;
@@ -166,7 +166,7 @@ public class ShooterBehav : MonoBehaviour
             if (ie.transform.position == new Vector3(+6, 0, 0))
             {
                 ie.name = "Alien From East";
-                ie.GetComponent<Rigidbody2D>().velocity = new Vector2(-val3, val1);
+                ie.GetComponent<Rigidbody2D>().velocity = new Vector2(-fullSpeed, zeroSpeed);
                 ie.transform.localEulerAngles = new Vector3(0, 0, 90);
                 ie.gameObject.GetComponentInChildren<Animator>().enabled = false;
                 ie.gameObject.GetComponent<Collider2D>().enabled = true;
@@ -175,7 +175,7 @@ public class ShooterBehav : MonoBehaviour
             if (ie.transform.position == new Vector3(+6, -8, 0))
             {
                 ie.name = "Alien From SouthEast";
-                ie.GetComponent<Rigidbody2D>().velocity = new Vector2(-val2, val3);
+                ie.GetComponent<Rigidbody2D>().velocity = new Vector2(-sideSpeed, fullSpeed);
                 ie.transform.localEulerAngles = new Vector3(0, 0, 37);
                 ie.gameObject.GetComponentInChildren<Animator>().enabled = false;
                 ie.gameObject.GetComponent<Collider2D>().enabled = true;
@@ -184,7 +184,7 @@ public class ShooterBehav : MonoBehaviour
             if (ie.transform.position == new Vector3(0, -8, 0))
             {
                 ie.name = "Alien From South";
-                ie.GetComponent<Rigidbody2D>().velocity = new Vector2(val1, val3);
+                ie.GetComponent<Rigidbody2D>().velocity = new Vector2(zeroSpeed, fullSpeed);
                 ie.transform.localEulerAngles = new Vector3(0, 0, 0);
                 ie.gameObject.GetComponentInChildren<Animator>().enabled = false;
                 ie.gameObject.GetComponent<Collider2D>().enabled = true;
@@ -193,7 +193,7 @@ public class ShooterBehav : MonoBehaviour
             if (ie.transform.position == new Vector3(-6, -8, 0))
             {
                 ie.name = "Alien From SouthWest";
-                ie.GetComponent<Rigidbody2D>().velocity = new Vector2(val2, val3);
+                ie.GetComponent<Rigidbody2D>().velocity = new Vector2(sideSpeed, fullSpeed);
                 ie.transform.localEulerAngles = new Vector3(0, 0, -37);
                 ie.gameObject.GetComponentInChildren<Animator>().enabled = false;
                 ie.gameObject.GetComponent<Collider2D>().enabled = true;
@@ -202,7 +202,7 @@ public class ShooterBehav : MonoBehaviour
             if (ie.transform.position == new Vector3(-6, 0, 0))
             {
                 ie.name = "Alien From West";
-                ie.GetComponent<Rigidbody2D>().velocity = new Vector2(val3, val1);
+                ie.GetComponent<Rigidbody2D>().velocity = new Vector2(fullSpeed, zeroSpeed);
                 ie.transform.localEulerAngles = new Vector3(0, 0, -90);
                 ie.gameObject.GetComponentInChildren<Animator>().enabled = false;
                 ie.gameObject.GetComponent<Collider2D>().enabled = true;
@@ -211,7 +211,7 @@ public class ShooterBehav : MonoBehaviour
             if (ie.transform.position == new Vector3(-6, +8, 0))
             {
                 ie.name = "Alien From NorthWest";
-                ie.GetComponent<Rigidbody2D>().velocity = new Vector2(val2, -val3);
+                ie.GetComponent<Rigidbody2D>().velocity = new Vector2(sideSpeed, -fullSpeed);
                 ie.transform.localEulerAngles = new Vector3(0, 0, -143);
                 ie.gameObject.GetComponentInChildren<Animator>().enabled = false;
                 ie.gameObject.GetComponent<Collider2D>().enabled = true;
