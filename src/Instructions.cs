@@ -46,7 +46,7 @@ public class Instructions : MonoBehaviour {
     {
         StartCoroutine(Delay(false));
         PlayerPrefs.SetInt("InsControl", 5);
-        AudioListener.pause = PlayerPrefs.GetInt("MUSIC") == 0 ? false : true;
+        AudioListener.pause = PlayerPrefs.GetInt("MUSIC") != 0;
     }
 
     public void ButtonToggle(Button btn)

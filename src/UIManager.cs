@@ -15,7 +15,7 @@ public class UIManager : MonoBehaviour
     {
 
         //Toggler
-        bgMusic.isOn = (PlayerPrefs.GetInt("MUSIC") == 0) ? true : false;
+        bgMusic.isOn = PlayerPrefs.GetInt("MUSIC") == 0;
 
         // The music toggle stores 0 for on and 1 for off under "MUSIC", so a new install starts
         // with music on.
@@ -71,7 +71,7 @@ public class UIManager : MonoBehaviour
     {
         PlayerPrefs.SetInt("MUSIC", (tgl.isOn) ? 0 : 1);
         // Pausing the AudioListener mutes all game audio, not only the background music.
-        AudioListener.pause = (PlayerPrefs.GetInt("MUSIC") == 0) ? false : true;
+        AudioListener.pause = PlayerPrefs.GetInt("MUSIC") != 0;
     }
 
     public void OpenSettings(GameObject stngs)
