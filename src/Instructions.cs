@@ -89,14 +89,14 @@ public class Instructions : MonoBehaviour {
         }
     }
 
-   IEnumerator Delay(bool hndlr)
+   IEnumerator Delay(bool open)
     {
         yield return new WaitForSeconds(0.4f);
-        if (hndlr)
+        if (open)
         {
             InsPanel.gameObject.SetActive(true);
         }
-        if (!hndlr)
+        if (!open)
         {
             InsPanel.gameObject.SetActive(false);
         }
